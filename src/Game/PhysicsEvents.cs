@@ -1,6 +1,9 @@
 using UnityEngine;
 
 namespace Game{
+	public delegate void PhysicsCollision2DEvent(GameObject _object, PhysicsEvents _events, Collision2D _collision);
+	public delegate void PhysicsCollider2DEvent(GameObject _object, PhysicsEvents _events, Collider2D _collider);
+
 	/// <summary>
 	/// Forwards 2D physics callbacks as events, so a script can listen to collisions on an object
 	/// other than its own.

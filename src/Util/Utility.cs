@@ -100,15 +100,15 @@ namespace Util {
 	public static class ThreadSafeRandom
 	{
 		[ThreadStatic]
-		private static Random Local;
+		private static System.Random Local;
 	
 		/// <summary>
 		/// One generator per thread, created on first use; the thread id is mixed into the seed so
 		/// threads started in the same tick differ.
 		/// </summary>
-		public static Random ThisThreadsRandom
+		public static System.Random ThisThreadsRandom
 		{
-			get { return Local ?? (Local = new Random(unchecked(Environment.TickCount * 31 + System.Threading.Thread.CurrentThread.ManagedThreadId))); }
+			get { return Local ?? (Local = new System.Random(unchecked(Environment.TickCount * 31 + System.Threading.Thread.CurrentThread.ManagedThreadId))); }
 		}
 	}
 

@@ -11,10 +11,11 @@ namespace Game.FX {
         /// <summary>
         /// Parents spawned effects under the container; throws if no container has run Awake.
         /// </summary>
-        public static void instantiate(GameObject _prefab, Vector3 _position) {
+        public static GameObject instantiate(GameObject _prefab, Vector3 _position) {
             var go = Instantiate(_prefab);
             go.transform.parent = ME.gameObject.transform;
             go.transform.position = _position;
+            return go;
         }
     }
 }

@@ -4,7 +4,6 @@ using Game.UI;
 using Game.Weaponry;
 using System;
 using UnityEngine;
-using WColorGradation;
 
 namespace Game.Objects
 {

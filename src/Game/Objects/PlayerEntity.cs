@@ -6,7 +6,6 @@ using Game.Weaponry;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using WColorGradation;
 
 namespace Game.Objects
 {

@@ -8,7 +8,6 @@ using Ad;
 using Data;
 using Loader;
 
-using Firebase.Analytics;
 
 namespace Game.Popups {
     /// <summary>

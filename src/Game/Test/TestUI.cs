@@ -1,5 +1,6 @@
 using UnityEngine.UI;
 using UnityEngine;
+using Game.Data;
 
 //This is just a testing menu UI
 

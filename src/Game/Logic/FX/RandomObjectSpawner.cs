@@ -169,7 +169,7 @@ namespace Game.Logic.FX {
 				// gets 1048575 % 16384 = 16383, object 1 gets 16382, and the order wraps after
 				// 16384 spawns. sortingOrderOffset shifts the whole range.
 				newObjectRenderer.sortingOrder = ( ( 1048575 - createdObjects ) % 16384 ) + sortingOrderOffset;
-				newObject.transform.localScale = minScale.randomRange( maxScale );
+				newObject.transform.localScale = Utility.randomRange( minScale, maxScale );
 				createdObjects++;
 			}
 		}
