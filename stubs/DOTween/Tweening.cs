@@ -64,10 +64,12 @@ namespace DG.Tweening
 				started = true;
 				begin();
 			}
-			float t = duration > 0f ? (elapsed - delay) / duration : 1f;
-			if (t < 1f)
+			// A small tolerance, so summed frame times that fall a hair short still end on time.
+			float run = elapsed - delay;
+			if (run < duration - 0.0001f)
 			{
 				// OutQuad, the default ease.
+				float t = run / duration;
 				apply(t * (2f - t));
 				return true;
 			}
