@@ -70,7 +70,7 @@ namespace Lobby.UI
 			}
 			// Buttons past the level count are hidden, but the last button stays active because it
 			// holds the final level.
-			for (var i = index; i < levelButtons.Count; ++i)
+			for (var i = index - 1; i < levelButtons.Count - 1; ++i)
 			{
 				levelButtons[i].gameObject.SetActive(false);
 			}
