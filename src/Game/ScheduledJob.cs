@@ -37,7 +37,7 @@ namespace Game {
 			phase += td;
 			if(phase >= 0f){
 				//Initial delay
-				if(leadDelay > 0f && (phase - td) <= 0f){
+				if(leadDelay > 0f && (phase - td) < 0f){
 					OnStart();
 				}
 
