@@ -335,7 +335,6 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		public static float time { get { return (float)(inFixed ? fixedTimeD : scaled); } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : delta; } }
-		public static float unscaledTime { get { return (float)unscaled; } }
 		public static float unscaledDeltaTime { get { return unscaledDelta; } }
 		public static float fixedTime { get { return (float)fixedTimeD; } }
 		public static float realtimeSinceStartup { get { return (float)unscaled; } }
@@ -389,7 +388,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public string name { get; internal set; }
 		public bool isLoaded { get { return name != null && Engine.loadedScenes.Contains(name); } }
-		public bool IsValid() { return name != null; }
 	}
 
 	public static class SceneManager

@@ -90,33 +90,6 @@ namespace UnityEngine
 		public static Quaternion Euler(Vector3 e) =>
 			AngleAxis(e.y, new Vector3(0, 1, 0)) * AngleAxis(e.x, new Vector3(1, 0, 0)) * AngleAxis(e.z, new Vector3(0, 0, 1));
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				float m12 = 2 * (y * z - w * x), m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
-				float m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-				float m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
-				double ex, ey, ez;
-				if (Math.Abs(m12) < 0.99999f)
-				{
-					ex = Math.Asin(-m12); ey = Math.Atan2(m02, m22); ez = Math.Atan2(m10, m11);
-				}
-				else
-				{
-					ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2; ey = Math.Atan2(-m20, m00); ez = 0;
-				}
-				return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-			}
-		}
-
-		static float Wrap(double rad)
-		{
-			float d = (float)(rad * Mathf.Rad2Deg) % 360f;
-			if (d < 0) d += 360f;
-			return d >= 359.9999f ? 0f : d;
-		}
-
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;

@@ -10,9 +10,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; internal set; }
 		public Vector2 position { get; internal set; }
-		public Vector2 deltaPosition { get; internal set; }
 		public TouchPhase phase { get; internal set; }
 	}
 
@@ -43,7 +41,7 @@ namespace UnityEngine
 			Vector2 delta = down ? new Vector2(0f, 0f) : wanted - last;
 			TouchPhase phase = down ? TouchPhase.Began : up ? TouchPhase.Ended
 				: delta.x != 0f || delta.y != 0f ? TouchPhase.Moved : TouchPhase.Stationary;
-			touch = new Touch { fingerId = 0, position = wanted, deltaPosition = delta, phase = phase };
+			touch = new Touch { position = wanted, phase = phase };
 			mousePosition = new Vector3(wanted.x, wanted.y, 0f);
 			last = wanted;
 		}

@@ -72,8 +72,6 @@ namespace UnityEngine
 			pixels = new Color[width * height];
 		}
 
-		public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-
 		// 8-bit RGBA, unfiltered rows from the top, one zlib IDAT chunk.
 		public byte[] EncodeToPNG()
 		{
