@@ -68,8 +68,8 @@ namespace Lobby.UI
 				}
 				++index;
 			}
-			// Buttons past the level count are hidden, but the last button stays active because it
-			// holds the final level.
+			// Spare buttons between the other levels and the last button are hidden; the last button
+			// stays active because it holds the final level.
 			for (var i = index - 1; i < levelButtons.Count - 1; ++i)
 			{
 				levelButtons[i].gameObject.SetActive(false);
