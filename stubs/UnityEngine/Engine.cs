@@ -376,7 +376,6 @@ namespace UnityEngine
 	{
 		internal LoadSceneMode mode;
 		public bool isDone { get; internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
 	}
 }
 

@@ -148,7 +148,6 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider { get; }
-		public GameObject gameObject => collider.gameObject;
 		public ContactPoint2D[] contacts { get; }
 
 		internal Collision2D(Collider2D other, Vector2 point)

@@ -29,8 +29,6 @@ namespace UnityEngine
 			return touch;
 		}
 		public static bool GetMouseButton(int button) { return button == 0 && pressed; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 
 		internal static void Set(Vector2 position, bool isPressed) { wanted = position; wantedPressed = isPressed; }
 		internal static void NextFrame()
