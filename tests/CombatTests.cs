@@ -584,7 +584,7 @@ namespace Tests
 		public void J25_HostileObjectDamageStatusEffectAndDeath()
 		{
 			Play();
-			HostileObject h = Rock(x => { x.damageRatioResist = 0.5f; x.damageFixedResist = 2; });
+			HostileObject h = Rock(x => { x.damageRatioResist = 0.5f; x.damageFixedResist = 2; x.destroyFX = Engine.Prefab("Boom"); });
 			Func<float> health = () => Scenes.Get<float>(h, "_health");
 			Engine.Step();
 			var body = h.GetComponent<Rigidbody2D>();
@@ -605,9 +605,11 @@ namespace Tests
 			Assert.Equal(18, health());
 			Near(V(0, -3), body.velocity);
 			h.invulnerabilityDuration = 0;
+			Vector3 at = h.transform.position;
 			h.onHitBy(null, null, Vector2.zero, 100);
 			Engine.Step();
 			Assert.True(h == null);
+			Assert.Equal(at, Fx.Cast<Transform>().Single(t => t.name == "Boom(Clone)").position);   // the destroy effect where it died
 		}
 
 		[Fact]

@@ -602,6 +602,7 @@ namespace Game.Objects
         {
             if (_prefab != null)
             {
+                Game.FX.VanillaFXConatiner.instantiate(_prefab, transform.position);
             }
         }
 
