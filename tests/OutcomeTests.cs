@@ -10,6 +10,7 @@ using Game;
 using Game.Logic.Player;
 using Game.Objects;
 using Game.Procs;
+using Game.Weaponry;
 
 namespace Tests
 {
@@ -23,12 +24,15 @@ namespace Tests
 			if (byReward != null) Assert.Equal(byReward, e["by_reward_ad"]);
 		}
 
-		static void Kill(bool counted)
+		// Killed by a shot, or without one as by an expiry or a collision.
+		static void Kill(bool counted, Bullet shot = null)
 		{
 			var e = new GameObject("Foe").AddComponent<Entity>();
 			e.countKill = counted;
 			e.onDeathProcs = new List<TriggeredEffect>();
-			e.getDamaged(null, 5);
+			e.invulnerabilityDuration = 0;
+			if (shot != null) e.onHitBy(shot, 9999);
+			else e.getDamaged(null, 5);
 		}
 
 		static void Reloaded(GameControl old) => Kit.Until(() => Kit.Scene == "Game" && Scenes.Control != old && PlayerEntity.hasInstance, 10);
@@ -82,14 +86,17 @@ namespace Tests
 			int need = GameSteps.Active.requiredKills;
 			Kill(false);
 			Assert.Equal(0, GameSteps.Active.currentKills);
-			for (int i = 1; i < need; i++) Kill(true);
+			Kill(true, Scenes.EnemyShot);
+			for (int i = 2; i < need; i++) Kill(true, Scenes.PlayerShot);
+			Assert.Equal((need - 2) * 100, Scenes.Control.score);   // only the player's shots score
 			Assert.True(GameControl.canInteractWithGame());
 			Assert.Equal(0, InternalDataStore.HowManyLevelsCleared());
-			Kill(true);
+			Kill(true, Scenes.PlayerShot);
 			Assert.False(GameControl.canInteractWithGame());
 			Assert.Equal(1, InternalDataStore.HowManyLevelsCleared());
 			Kill(false);
 			Assert.Contains("\"playCount\":1,", PlayerPrefs.GetString("sv_player_data"));
+			Assert.Contains("\"bestScore\":" + (need - 1) * 100 + ",", PlayerPrefs.GetString("sv_player_data"));   // the clearing shot's score saved too
 		}
 
 		[Fact]

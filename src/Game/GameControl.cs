@@ -263,6 +263,9 @@ namespace Game {
         }
 
         private void onHitAction(Bullet _b, Entity _e, float _dealtDamage, bool _isKillingBlow, bool _isPhysical = true) {
+            if(_isKillingBlow == true && _b.isPlayerEntity == true) {
+                score += _e.score;
+            }
         }
 
         private void onDeathAction(Entity _e) {

@@ -255,10 +255,11 @@ namespace Game.Objects
 					// Reported damage is capped at remaining health so overkill isn't counted.
 					float effectiveDamage = modifiedDamage>_currentHealth?_currentHealth:modifiedDamage;
 
-					bool isKilled = getDamaged(_b, modifiedDamage, true);
+					// Reported before the damage lands, so a killing blow's score is counted before
+					// the death that clears the level saves it.
+					GameControl.onHit(_b, this, effectiveDamage, modifiedDamage >= _currentHealth, true);
 
-
-					GameControl.onHit(_b, this, effectiveDamage, isKilled, true);
+					getDamaged(_b, modifiedDamage, true);
 				}
 
 
