@@ -252,6 +252,17 @@ namespace Tests
 			F(1);
 			Assert.True(c == null);
 			Assert.Contains(Fx.Cast<Transform>(), t => t.name == "Hit(Clone)" && Math.Abs(t.position.x - 40.425f) < 0.01f);
+			Entity target = Foe(60, 30, 100);
+			Crit crit = Make<Crit>(P(0, 0), null, x => x.criticalChance = 1);
+			F(1);
+			crit.Hit(target.GetComponent<Collider2D>());
+			Assert.Equal(70, target.currentHealth);   // the critical damage lands
+		}
+
+		class Crit : Bullet
+		{
+			protected override float onCriticalHit(Collider2D _against) { return damage * 3; }
+			public void Hit(Collider2D c) { onCollide(c, null, transform.position); }
 		}
 
 		[Fact]
@@ -332,6 +343,10 @@ namespace Tests
 			timed.setBulletLifetime(0.1f);
 			F(10);
 			Assert.Single(Shots.GetComponentsInChildren<Explosion>(), x => x.transform.position == P(50, 50, 0.1f));
+			Explosion bare = (Explosion)Shoot(Scenes.Blast, P(60, 60));
+			bare.blastCollider = null;
+			F(30);
+			Assert.True(bare == null);   // without its blast collider it still ends with its lifetime
 		}
 
 		[Fact]
@@ -342,6 +357,9 @@ namespace Tests
 			Engine.Run(0.3f);
 			enemy.onHitBy(Scenes.PlayerShot, 10);
 			Assert.Equal(new[] { 30f, 20 }, new[] { enemy.maxHealth, enemy.currentHealth });
+			enemy.onHitBy(Scenes.PlayerShot, 10);
+			Assert.Equal(20, enemy.currentHealth);   // the hit restarted its invulnerability window
+			Engine.Run(0.25f);
 			int kills = Level.currentKills;
 			Vector3 at = enemy.transform.position;
 			enemy.onHitBy(Scenes.PlayerShot, 50);
@@ -490,6 +508,9 @@ namespace Tests
 			for (int i = 0; i < 300; i++) { Engine.Step(); watch(); }
 			Assert.Equal(3, spawns.Count);
 			Assert.All(spawns.Values, p => Assert.True(Math.Abs(p.x) <= 3 && p.y == 9.5f));
+			GameControl.ShowTooltip("Stay", P(0, 2), 0);
+			Engine.Run(1);
+			Assert.Equal(1, Scenes.Hud.screenRect.GetComponentsInChildren<TooltipBox>().Single(b => b.tooltipText.text == "Stay").canvasGroup.alpha);   // a duration of 0 keeps it shown
 		}
 
 		[Fact]
@@ -610,6 +631,11 @@ namespace Tests
 			Engine.Step();
 			Assert.True(h == null);
 			Assert.Equal(at, Fx.Cast<Transform>().Single(t => t.name == "Boom(Clone)").position);   // the destroy effect where it died
+			HostileObject r = Rock(x => x.invulnerabilityDuration = 0.1f);
+			Engine.Run(0.15f);
+			r.onHitBy(null, null, Vector2.zero, 5);
+			r.onHitBy(null, null, Vector2.zero, 5);
+			Assert.Equal(35, Scenes.Get<float>(r, "_health"));   // the first hit restarted the window
 		}
 
 		[Fact]
@@ -621,6 +647,7 @@ namespace Tests
 			var body = h.GetComponent<Rigidbody2D>();
 			GameObject net = new GameObject("Net");
 			Func<bool> locked = () => body.constraints == RigidbodyConstraints2D.FreezePosition;
+			h.lockPosition(net);
 			h.lockPosition(net);
 			h.unlockPosition(null);
 			h.onHitBy(null, null, Vector2.zero, 0);

@@ -138,6 +138,9 @@ namespace Tests
 			Assert.Equal("Lobby", Kit.Scene);
 			Assert.True(selection == null && title == null);
 			Kit.Until(() => !Active(Scenes.LoadingScreen), 1);
+			Assert.True(SceneControl.loadSync(SceneControl.SELECT_SCENE, LoadSceneMode.Additive));
+			Engine.Step();
+			Assert.Equal("Select", Kit.Scene);
 		}
 
 		[Fact]

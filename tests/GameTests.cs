@@ -116,6 +116,13 @@ namespace Tests
 			Assert.Equal(125f, p.maxHealth);
 			Assert.Equal(8f, Scenes.MainCamera.orthographicSize);
 			Assert.Equal(1f, Scenes.Control.GetComponent<AspectRatioManager>().canvasScaler.matchWidthOrHeight);
+			Kit.Until(() => {
+				foreach (Entity e in Scenes.Layers.getEnemyEntities()) if (e.currentHealth > 0) e.getDamaged(null, 9999);
+				return GameSteps.Active.isKillCountFilled();
+			}, 60);
+			Kit.Until(() => Scenes.Cleared.gameObject.activeSelf, 4);   // the test level clears with no level to save
+			Scenes.Cleared.NextLevel();
+			Kit.Until(() => Kit.Scene == "Select", 10);
 		}
 
 		[Fact]

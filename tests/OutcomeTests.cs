@@ -95,6 +95,7 @@ namespace Tests
 			Assert.False(GameControl.canInteractWithGame());
 			Assert.Equal(1, InternalDataStore.HowManyLevelsCleared());
 			Kill(false);
+			Kill(true, Scenes.PlayerShot);   // a kill after the clear clears nothing again
 			Assert.Contains("\"playCount\":1,", PlayerPrefs.GetString("sv_player_data"));
 			Assert.Contains("\"bestScore\":" + (need - 1) * 100 + ",", PlayerPrefs.GetString("sv_player_data"));   // the clearing shot's score saved too
 		}

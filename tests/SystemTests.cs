@@ -48,6 +48,11 @@ namespace Tests
 			Assert.True(Math.Abs(game.volume - 0.5f) < 0.1f && Math.Abs(lobby.volume - 0.5f) < 0.1f);
 			Engine.Run(0.35f);
 			Assert.True(game.volume == 1 && !lobby.isPlaying);
+			SoundManager.PlayBGM("bgm_lobby", 0.5f);
+			Engine.Run(0.1f);
+			SoundManager.PlayBGM("bgm_game_1", 0.5f);   // before the last fade is over
+			Engine.Run(0.6f);
+			Assert.True(Bgm == game && game.isPlaying && game.volume == 1);
 			var busy = new List<int>();
 			foreach (bool on in new[] { true, false, true })
 			{

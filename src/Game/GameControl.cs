@@ -186,7 +186,10 @@ namespace Game {
             // Marked cleared at once so pausing and interaction stop during the exit.
             _gameCleared = true;
 
-            InternalDataStore.OnLevelCleared(LevelSelectionData.Instance.selectedStage.id, LevelSelectionData.Instance.selectedLevel.id, score);
+            // The test level fallback has no selected level to save.
+            if(LevelSelectionData.Instance.selectedStage != null) {
+                InternalDataStore.OnLevelCleared(LevelSelectionData.Instance.selectedStage.id, LevelSelectionData.Instance.selectedLevel.id, score);
+            }
 
             // Player is made effectively invulnerable so late hits cannot cause game over after
             // the clear.
@@ -275,9 +278,8 @@ namespace Game {
             else {
                 _currentLevel.onEnemyKilled(_e);
 
-                // countKill is checked so uncounted kills cannot trigger a second clear once the
-                // count is filled.
-                if(_e.countKill == true && _currentLevel.isKillCountFilled() == true) {
+                // Only the counted kill that first fills the count clears the level.
+                if(_e.countKill == true && _gameCleared == false && _currentLevel.isKillCountFilled() == true) {
                     onGameClear();
                 }
             }

@@ -57,12 +57,10 @@ namespace Loader
 		{
 			if (Instance != null)
 			{
-				// LoadScene completes on the next frame, so the additive Scene looked up below may
-				// not be loaded yet.
 				SceneManager.LoadScene(_sceneName, _mode);
 				if (_mode == LoadSceneMode.Additive)
 				{
-					SceneManager.SetActiveScene(SceneManager.GetSceneByName(_sceneName));
+					Instance.StartCoroutine(activateScene(_sceneName));
 				}
 				if (Instance.loadingScreen != null)
 				{
@@ -72,6 +70,13 @@ namespace Loader
 				return true;
 			}
 			return false;
+		}
+
+		static IEnumerator activateScene(string _sceneName)
+		{
+			// LoadScene completes on the next frame, so the scene is made active after it.
+			yield return null;
+			SceneManager.SetActiveScene(SceneManager.GetSceneByName(_sceneName));
 		}
 
 		static IEnumerator loadScene(string _sceneName, LoadSceneMode _mode = LoadSceneMode.Single)

@@ -17,6 +17,8 @@ namespace Loader
 		/// </summary>
 		public void ShowScreen()
 		{
+			// A slide-out still running would hide the cover when it ends, so it is killed.
+			tweenTarget.DOKill();
 			tweenTarget.localPosition = tweenResetPosition;
 			tweenTarget.DOLocalMove(tweenTargetPosition, tweenDuration);
 			gameObject.SetActive(true);
@@ -24,8 +26,7 @@ namespace Loader
 
 		public void HideScreen()
 		{
-			// Deactivation waits for the slide-out; a Show during that slide can be undone when
-			// this callback fires.
+			// Deactivation waits for the slide-out.
 			tweenTarget.DOLocalMove(tweenLeavePosition, tweenDuration).OnComplete(
 				() => {
 					gameObject.SetActive(false);

@@ -144,7 +144,9 @@ namespace Sound
                             if (_fadeDuration > 0f)
                             {
                                 // The old track fades out while the spare source fades the new one
-                                // in over the same duration.
+                                // in over the same duration; an earlier fade still running would
+                                // stop the reused spare, so it ends here.
+                                this.StopAllCoroutines();
                                 this.StartCoroutine(this.FadeOut(this.bgmChannel, _fadeDuration));
                                 
                                 this.bgmSubChannel.clip = this.soundMap[_key].audio;

@@ -1,5 +1,5 @@
 // Stand-in for DOTween (namespace DG.Tweening): a small working tween library for the calls the
-// scripts make — Transform.DOLocalMove, CanvasGroup.DOFade, OnComplete, SetUpdate(true), SetDelay.
+// scripts make — Transform.DOLocalMove, CanvasGroup.DOFade, DOKill, OnComplete, SetUpdate(true), SetDelay.
 // Tweens advance each frame from a hidden runner behaviour kept across scene loads.
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ namespace DG.Tweening
 {
 	public class Tweener
 	{
-		private readonly UnityEngine.Object target;
+		internal readonly UnityEngine.Object target;
 		private readonly float duration;
 		private readonly Action begin;
 		private readonly Action<float> apply;
@@ -41,9 +41,10 @@ namespace DG.Tweening
 			return this;
 		}
 
+		/// <summary>A negative delay counts as none.</summary>
 		public Tweener SetDelay(float delay)
 		{
-			this.delay = delay;
+			this.delay = Math.Max(0f, delay);
 			return this;
 		}
 
@@ -96,6 +97,12 @@ namespace DG.Tweening
 			instance.tweens.Add(tween);
 		}
 
+		/// <summary>Drops the target's tweens where they stand, without their OnComplete.</summary>
+		internal static int Kill(UnityEngine.Object target)
+		{
+			return instance == null ? 0 : instance.tweens.RemoveAll(tween => tween.target == target);
+		}
+
 		void Update()
 		{
 			// A snapshot, since an OnComplete may start new tweens.
@@ -111,6 +118,11 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
+		public static int DOKill(this Component target)
+		{
+			return TweenRunner.Kill(target);
+		}
+
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
 		{
 			Vector3 from = Vector3.zero;

@@ -256,6 +256,11 @@ namespace UnityEngine
 			Advance(c);
 			return c;
 		}
+		internal static void StopCoroutines(MonoBehaviour owner)
+		{
+			foreach (Coroutine c in coroutines)
+				if (c.owner == owner) c.done = true;
+		}
 		static void Advance(Coroutine c)
 		{
 			c.wait = null;

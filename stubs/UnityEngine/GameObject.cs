@@ -145,5 +145,7 @@ namespace UnityEngine
 			}
 			return Engine.StartCoroutine(this, routine);
 		}
+
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 }

@@ -61,6 +61,11 @@ namespace Game.Objects
 		public float invulnerabilityDuration = .2f;
 
 		/// <summary>
+		/// invulnerabilityDuration as set before Start; each hit restarts the window with it
+		/// </summary>
+		protected float _invulnerabilityWindow;
+
+		/// <summary>
 		/// current health
 		/// </summary>
 		protected float _currentHealth = 1f;
@@ -165,6 +170,7 @@ namespace Game.Objects
 			// honoured.
 			_currentHealth = maxHealth;
 			updateHealth();
+			_invulnerabilityWindow = invulnerabilityDuration;
 
 		}
 
@@ -308,6 +314,7 @@ namespace Game.Objects
 			{
                 if (_damage > 0)
                 {
+                    invulnerabilityDuration = _invulnerabilityWindow;
                     showHitGFX();
 
                     if (_isPhysical)

@@ -78,6 +78,11 @@ namespace Game.Objects
         public float invulnerabilityDuration = 0.2f;
 
         /// <summary>
+        /// invulnerabilityDuration as set before Start; each hit restarts the window with it
+        /// </summary>
+        protected float _invulnerabilityWindow;
+
+        /// <summary>
         /// Health of this entity
         /// </summary>
         protected float _health = 10;
@@ -229,6 +234,7 @@ namespace Game.Objects
         protected virtual void Start()
         {
             _mainRigidBody = gameObject.GetComponent<Rigidbody2D>();
+            _invulnerabilityWindow = invulnerabilityDuration;
 
             if (_mainRigidBody != null)
             {
@@ -541,6 +547,7 @@ namespace Game.Objects
             {
                 if (_damage > 0)
                 {
+                    invulnerabilityDuration = _invulnerabilityWindow;
                     addTintColor();
 
                     if (_isPhysical)
@@ -622,9 +629,12 @@ namespace Game.Objects
         {
             if (_mainRigidBody != null)
             {
-                // Re-captures constraints on every lock; locking twice stores the frozen state as
-                // the one to restore.
-                _physicalConstraints = _mainRigidBody.constraints;
+                // Captures constraints only when not already locked, so locking twice keeps the
+                // ones to restore.
+                if (!_isPositionLocked)
+                {
+                    _physicalConstraints = _mainRigidBody.constraints;
+                }
                 _mainRigidBody.constraints = RigidbodyConstraints2D.FreezePosition;
                 _positionLockedBy = _source;
                 _isPositionLocked = true;
@@ -642,9 +652,8 @@ namespace Game.Objects
                 // A null owner lets any caller unlock.
                 if (_positionLockedBy == null || _positionLockedBy == _source)
                 {
-                    // _isPositionLocked stays true after restoring, so a later unlock restores the
-                    // saved constraints again.
                     _mainRigidBody.constraints = _physicalConstraints;
+                    _isPositionLocked = false;
                 }
             }
         }

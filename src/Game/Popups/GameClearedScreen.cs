@@ -12,26 +12,28 @@ namespace Game.Popups {
 		public Text levelLabel;
 
 		protected override void Setup() {
-			// Reads the current selection before NextLevel changes it.
-			levelLabel.text = LevelSelectionData.Instance.selectedLevel.label;
+			// Reads the current selection before NextLevel changes it; the test level has none.
+			levelLabel.text = LevelSelectionData.Instance.selectedLevel?.label;
 
 			// play clear jingle
 			SoundManager.PlaySFX("jgl_level_clear_popup", 0);
 			// show banner ad
 			AdController.ShowBannerAd();
 			// report event
-			Analytics.AnalyticsController.OnGameClear(
-				LevelSelectionData.Instance.selectedStage,
-				LevelSelectionData.Instance.selectedLevel
-			);
+			if ( LevelSelectionData.Instance.selectedStage != null ) {
+				Analytics.AnalyticsController.OnGameClear(
+					LevelSelectionData.Instance.selectedStage,
+					LevelSelectionData.Instance.selectedLevel
+				);
+			}
 		}
 
 		public void NextLevel() {
 			this.Back();
 
 			// The next level is looked up before the selection changes; null means this was the
-			// last level, so the game returns to level select.
-			global::Data.StageLevelPair nextLevel = global::Data.InternalDataStore.GetNextLevelOf(LevelSelectionData.Instance.selectedStage, LevelSelectionData.Instance.selectedLevel);
+			// last level or the test level, so the game returns to level select.
+			global::Data.StageLevelPair nextLevel = LevelSelectionData.Instance.selectedStage == null ? null : global::Data.InternalDataStore.GetNextLevelOf(LevelSelectionData.Instance.selectedStage, LevelSelectionData.Instance.selectedLevel);
 
 			// hide banner ad
 			AdController.HideBannerAd();

@@ -47,6 +47,7 @@ namespace Game.UI{
 		}
 
 		public void onRevive(){
+			playerHealthUI.gameObject.SetActive(true);
 			PlayerEntity.registerHealthGauge(playerHealthUI);
 		}
 

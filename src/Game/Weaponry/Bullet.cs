@@ -213,8 +213,8 @@ namespace Game.Weaponry {
 					against = _againstCollider.GetComponentInParent<Entity>();
 				}
 				if(against != null){ //Some enemies have multiple colliders attached
-					// Passes the base damage to the entity.
-					against.onHitBy(this, damage, damageMultiplier); //reduces its life
+					// Passes the rolled damage, critical or base, to the entity.
+					against.onHitBy(this, dmg, damageMultiplier); //reduces its life
 					inflictSpecialEffect(against);
 					reportHitToWeapon(against); //reports damage to turret
 					// Durability falls by the entity's damageToBullet, or by 1 for a non-entity

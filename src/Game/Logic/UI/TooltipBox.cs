@@ -30,8 +30,10 @@ namespace Game.Logic.UI {
 			}
 			// fades in
 			canvasGroup.DOFade( 1f, 0.4f );
-			// then fades out
-			canvasGroup.DOFade( 0f, 0.4f ).SetDelay( duration - 0.8f );
+			// then fades out, unless it stays
+			if ( duration > 0 ) {
+				canvasGroup.DOFade( 0f, 0.4f ).SetDelay( duration - 0.8f );
+			}
 		}
 	}
 }

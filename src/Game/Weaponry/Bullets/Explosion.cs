@@ -25,8 +25,7 @@ namespace Game.Weaponry.Bullets{
 		/// </summary>
 		protected override void onFixedUpdate(){
 			damageableTime -= Time.fixedDeltaTime;
-			if(damageableTime < 0){
-				// blastCollider must be set, since it is disabled with no null check.
+			if(damageableTime < 0 && blastCollider != null){
 				blastCollider.enabled = false;
 			}
 			base.onFixedUpdate();

@@ -40,9 +40,9 @@ namespace Game.Weaponry.Bullets {
 						Vector2 parentVelocity = getBulletVelocity();
 						float parentOrient = Mathf.Atan2 (parentVelocity.y, parentVelocity.x);
 
-						// Adds the parent's heading in degrees as measured by Atan2, where 0
-						// points along +x.
-						actualTrailFireAngle += parentOrient * Mathf.Rad2Deg;
+						// Atan2 measures the heading from +x, while angle 0 here fires along +y, so
+						// 90 degrees are taken off.
+						actualTrailFireAngle += parentOrient * Mathf.Rad2Deg - 90f;
 					}
 
 					// by default, at angle 0, the bullets are fired downward (start of weapon), then rotates CCW

@@ -13,7 +13,7 @@ namespace Game.Weaponry.Triggers {
         protected override void trigger () {
             // The roll happens per shot. A skipped shot still uses up burst count and fire delay.
             // A value of 1 or more always fires, and 0 or less never fires.
-            if (UnityEngine.Random.Range(0, 1f) < chanceToFire) {
+            if (chanceToFire >= 1f || UnityEngine.Random.Range(0, 1f) < chanceToFire) {
                 base.trigger();
             }
         }
