@@ -42,6 +42,15 @@ namespace Tests
 			return PlayerEntity.GetInstance();
 		}
 
+		// Kills every live enemy each frame until the kill count is filled.
+		public static void KillUntilCleared()
+		{
+			Kit.Until(() => {
+				foreach (Entity e in Scenes.Layers.getEnemyEntities()) if (e.currentHealth > 0) e.getDamaged(null, 9999);
+				return Active.isKillCountFilled();
+			}, 60);
+		}
+
 		public static void Select(int stage, int level)
 		{
 			StageInfo s = InternalDataStore.GetStages().ElementAt(stage);
@@ -116,10 +125,7 @@ namespace Tests
 			Assert.Equal(125f, p.maxHealth);
 			Assert.Equal(8f, Scenes.MainCamera.orthographicSize);
 			Assert.Equal(1f, Scenes.Control.GetComponent<AspectRatioManager>().canvasScaler.matchWidthOrHeight);
-			Kit.Until(() => {
-				foreach (Entity e in Scenes.Layers.getEnemyEntities()) if (e.currentHealth > 0) e.getDamaged(null, 9999);
-				return GameSteps.Active.isKillCountFilled();
-			}, 60);
+			GameSteps.KillUntilCleared();
 			Kit.Until(() => Scenes.Cleared.gameObject.activeSelf, 4);   // the test level clears with no level to save
 			Scenes.Cleared.NextLevel();
 			Kit.Until(() => Kit.Scene == "Select", 10);

@@ -43,10 +43,7 @@ namespace Tests
 			Kit.EnterGame();
 			AdmobManager.bannerLoaded = true;
 			PlayerEntity p = PlayerEntity.GetInstance();
-			Kit.Until(() => {
-				foreach (Entity e in Scenes.Layers.getEnemyEntities()) if (e.currentHealth > 0) e.getDamaged(null, 9999);
-				return GameSteps.Active.isKillCountFilled();
-			}, 60);
+			GameSteps.KillUntilCleared();
 			Assert.Equal(1, InternalDataStore.HowManyLevelsCleared());
 			Assert.Contains("\"cleared\":1", PlayerPrefs.GetString("sv_player_data"));
 			Assert.False(GameControl.canInteractWithGame());

@@ -98,9 +98,12 @@ namespace DG.Tweening
 		}
 
 		/// <summary>Drops the target's tweens where they stand, without their OnComplete.</summary>
-		internal static int Kill(UnityEngine.Object target)
+		internal static void Kill(UnityEngine.Object target)
 		{
-			return instance == null ? 0 : instance.tweens.RemoveAll(tween => tween.target == target);
+			if (instance != null)
+			{
+				instance.tweens.RemoveAll(tween => tween.target == target);
+			}
 		}
 
 		void Update()
@@ -118,9 +121,9 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
-		public static int DOKill(this Component target)
+		public static void DOKill(this Component target)
 		{
-			return TweenRunner.Kill(target);
+			TweenRunner.Kill(target);
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
