@@ -29,8 +29,7 @@ namespace Game.Objects
 
 		private void spawnEntity()
 		{
-			// Layer argument 1 marks hostile entities and 0 friendly ones.
-			LayerManager.Inst.instantiateEntity(entityPrefab, isHostileEntity ? 1 : 0, Util.ClassExtensions.randomPoint(spawnRegion));
+			LayerManager.Inst.instantiateEntity(entityPrefab, isHostileEntity ? LayerManager.LAYER_ENEMY : LayerManager.LAYER_PLAYER, Util.ClassExtensions.randomPoint(spawnRegion));
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace Game.Objects
 		{
 			EntitySpawnData spawnData = spawnDatas[index];
 			var spawnPosition = Util.ClassExtensions.randomPoint(spawnData.spawnRegion);
-			var enemy = LayerManager.Inst.instantiateEntity(spawnData.entityPrefab, isHostileEntity ? 1 : 0, spawnPosition);
+			var enemy = LayerManager.Inst.instantiateEntity(spawnData.entityPrefab, isHostileEntity ? LayerManager.LAYER_ENEMY : LayerManager.LAYER_PLAYER, spawnPosition);
 
 			//set initial velocity
 			var rigidBodySetup = enemy.AddComponent<RigidbodySetup>();

@@ -307,7 +307,7 @@ namespace Game.Weaponry {
 
 		protected virtual GameObject addBulletObject(Bullet _b){
 			return LayerManager.Inst.instantiateBullet(_b.gameObject,
-				isPlayerEntity ? 2 : 3);
+				isPlayerEntity ? LayerManager.LAYER_PLAYER_BULLET : LayerManager.LAYER_ENEMY_BULLET);
 		}
 
 		protected virtual void playHitSFX(){

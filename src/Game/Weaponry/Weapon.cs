@@ -94,8 +94,7 @@ namespace Game.Weaponry {
 		}
 
 		protected virtual GameObject addBulletObject(Bullet _b) {
-			// Uses layer index 0 for the player and 1 otherwise.
-			Bullet b = LayerManager.Inst.instantiateBullet(_b, (weaponHoldingEntity.isPlayerEntity)? 0:1);
+			Bullet b = LayerManager.Inst.instantiateBullet(_b, (weaponHoldingEntity.isPlayerEntity)? LayerManager.LAYER_PLAYER : LayerManager.LAYER_ENEMY);
 			if (b != null) {
 				b.firedWeapon = this;
 			}

@@ -36,8 +36,7 @@ namespace Game.Weaponry {
 		}
 
 		protected virtual Bullet addBulletObject(Bullet _b, Vector3 _position) {
-			// Uses layer index 2 for the player and 3 otherwise.
-			Bullet b = LayerManager.Inst.instantiateBullet(_b, (weapon.weaponHoldingEntity.isPlayerEntity)? 2:3, _position);
+			Bullet b = LayerManager.Inst.instantiateBullet(_b, (weapon.weaponHoldingEntity.isPlayerEntity)? LayerManager.LAYER_PLAYER_BULLET : LayerManager.LAYER_ENEMY_BULLET, _position);
 			if (b != null) {
 				b.firedWeapon = weapon;
                 b.isPlayerEntity = weapon.weaponHoldingEntity.isPlayerEntity;
