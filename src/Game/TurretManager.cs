@@ -52,8 +52,8 @@ namespace Game {
 				}else if(_rarity == 3){
 					inTurret = autoEpicTurret;
 				}
-				GameObject turret = Instantiate(turretAsset, turretParent.transform) as GameObject;
-				Weaponry.Turret turrettComp = turret.GetComponent<Weaponry.Turret>() as Weaponry.Turret;
+				GameObject turret = Instantiate(turretAsset, turretParent.transform);
+				Weaponry.Turret turrettComp = turret.GetComponent<Weaponry.Turret>();
 				if(turrettComp != null){
 					// The array is replaced only when the loaded prefab has a Turret. Slot 0 is
 					// always the new turret; slot 1 holds the extra turret when there is one.

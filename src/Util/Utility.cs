@@ -137,8 +137,8 @@ namespace Util {
 		/// </summary>
 		public static Vector2 rotate(this Vector2 _vec, float _angle, bool _makeNew=false)
 		{
-			float sin = (float)Mathf.Sin(_angle);
-        	float cos = (float)Mathf.Cos(_angle);
+			float sin = Mathf.Sin(_angle);
+        	float cos = Mathf.Cos(_angle);
 			float tx = _vec.x;
 			float ty = _vec.y;
 			float xn = (tx * cos) - (ty * sin);

@@ -97,7 +97,7 @@ namespace Game.Movement {
                 case EasingMode.QUADRATIC_IN_OUT: {
                     // In-out: the first half is d²/2, the second mirrored; p 0.25 gives 0.125, p
                     // 0.75 gives 0.875.
-                    float d = (float)p * 2;
+                    float d = p * 2;
                     if(d < 1) return d * d / 2;
                     
                     d--;

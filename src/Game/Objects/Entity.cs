@@ -279,9 +279,7 @@ namespace Game.Objects
 		/// <returns></returns>
 		protected TemperedEntityProperty getModifiedProperty(float _damageMultiplier = 1)
 		{
-			TemperedEntityProperty temperedProperty = new TemperedEntityProperty(this, _damageMultiplier);
-
-			return temperedProperty;
+			return new TemperedEntityProperty(this, _damageMultiplier);
 		}
 
 
@@ -428,7 +426,7 @@ namespace Game.Objects
 		{
 			if (_prefab != null)
 			{
-				GameObject g = VanillaFXConatiner.instantiate(_prefab, transform.position);
+				VanillaFXConatiner.instantiate(_prefab, transform.position);
 			}
 		}
 

@@ -483,7 +483,7 @@ namespace Game.Objects
                 {
                     float effectiveDamage = modifiedDamage > _health ? _health : modifiedDamage;
 
-                    bool isKilled = getDamaged(_b, modifiedDamage, true);
+                    getDamaged(_b, modifiedDamage, true);
 
                     if (effectiveDamage > 0)
                     {

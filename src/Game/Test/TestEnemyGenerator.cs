@@ -37,7 +37,7 @@ namespace Game.Test {
 
 		private void generateEnemy(){
 			if(enemyPrefab != null){
-				GameObject e = Instantiate(enemyPrefab, randomPointInBound(generationRegion),
+				Instantiate(enemyPrefab, randomPointInBound(generationRegion),
 					Quaternion.identity);
 				_generationCount ++;
 			}

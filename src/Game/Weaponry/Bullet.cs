@@ -112,7 +112,7 @@ namespace Game.Weaponry {
 
 		protected Rigidbody2D getMainRigidBody(){
 			if(_mainRigidBody == null){
-				_mainRigidBody = gameObject.GetComponent<Rigidbody2D>() as Rigidbody2D;
+				_mainRigidBody = gameObject.GetComponent<Rigidbody2D>();
 			}
 			return _mainRigidBody;
 		}

@@ -47,8 +47,7 @@ namespace Game.Weaponry.Bullets{
 				var eb = e.GetComponent<Weaponry.Bullet>(); //Bullet script
 				if(eb != null){
 					// Scales the spawned explosion's own damage. Example: 40 at 1.5 gives 60.
-					float dmg = eb.damage * explosionDamageMultiplier;
-					eb.damage = dmg;
+					eb.damage *= explosionDamageMultiplier;
 				}
 			}
 		}
