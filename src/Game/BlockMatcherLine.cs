@@ -155,23 +155,23 @@ namespace Game {
     /// block width apart.
     /// </summary>
     void PullBlocks() {
-      LinkedListNode<Block> leftDistinction = null;
-      LinkedListNode<Block> rightDistinction = null;
+      LinkedListNode<Block> innermostLeft = null;
+      LinkedListNode<Block> innermostRight = null;
 
       LinkedListNode<Block> it = blocks.First;
       while(it != null) {
         // The list is ordered by x, so the scan stops at the first block right of centre.
         if(it.Value.transform.localPosition.x <= 0f) {
-          leftDistinction = it;
-        } else if(rightDistinction == null) {
-          rightDistinction = it;
+          innermostLeft = it;
+        } else if(innermostRight == null) {
+          innermostRight = it;
           break;
         }
         it = it.Next;
       }
 
       // patch position off left-side blocks
-      it = leftDistinction;
+      it = innermostLeft;
       float leftLimit = -halfBlockWidth;
       while(it != null) {
         Vector3 pos = it.Value.transform.localPosition;
@@ -189,7 +189,7 @@ namespace Game {
       }
 
       // patch position off right-side blocks
-      it = rightDistinction;
+      it = innermostRight;
       float rightLimit = halfBlockWidth;
       while(it != null) {
         Vector3 pos = it.Value.transform.localPosition;

@@ -194,12 +194,12 @@ namespace Game {
             // Player is made effectively invulnerable so late hits cannot cause game over after
             // the clear.
             PlayerEntity.GetInstance().invulnerabilityDuration = 9999;
-            var moveRoleplay = PlayerEntity.GetInstance().GetComponent<PlayerExitMovement>();
-            if(moveRoleplay != null) {
+            var exitMovement = PlayerEntity.GetInstance().GetComponent<PlayerExitMovement>();
+            if(exitMovement != null) {
                 // Exit movement, the clear effect and the clear screen are each pushed back by
                 // endOfLevelDelay.
-                moveRoleplay.leadDelay += _currentLevel.endOfLevelDelay;
-                moveRoleplay.enabled = true;
+                exitMovement.leadDelay += _currentLevel.endOfLevelDelay;
+                exitMovement.enabled = true;
             }
 
             Debug.Log("Level clear?");

@@ -12,18 +12,18 @@ namespace Game{
 
 		// Use this for initialization
 		void Start () {
-			var r = gameObject.GetComponent<Rigidbody>();
-			if(r != null){
+			var body = gameObject.GetComponent<Rigidbody>();
+			if(body != null){
 				// A sleeping body keeps its resting state unless forceAwake is set.
-				if(!r.IsSleeping() || forceAwake){
-					r.velocity = initialVelocity;
+				if(!body.IsSleeping() || forceAwake){
+					body.velocity = initialVelocity;
 				}
 			}
-			var r2 = gameObject.GetComponent<Rigidbody2D>();
-			if(r2 != null){
-				if(!r2.IsSleeping() || forceAwake){
+			var body2D = gameObject.GetComponent<Rigidbody2D>();
+			if(body2D != null){
+				if(!body2D.IsSleeping() || forceAwake){
 					// Rigidbody2D takes only x and y; the z of initialVelocity is ignored.
-					r2.velocity = new Vector2(initialVelocity.x, initialVelocity.y);
+					body2D.velocity = new Vector2(initialVelocity.x, initialVelocity.y);
 				}
 			}
 		}

@@ -45,23 +45,23 @@ namespace Game {
 		public void setTurret(string _assetPath, int _weaponID, int _rarity){
 			var turretAsset = Resources.Load(_assetPath) as GameObject;
 			if(turretAsset != null){
-				Weaponry.Turret inTurret = null;
+				Weaponry.Turret extraTurret = null;
 				// Rarity 1 and 3 add an extra auto turret; any other rarity gives none.
 				if(_rarity == 1){
-					inTurret = autoRareTurret;
+					extraTurret = autoRareTurret;
 				}else if(_rarity == 3){
-					inTurret = autoEpicTurret;
+					extraTurret = autoEpicTurret;
 				}
 				GameObject turret = Instantiate(turretAsset, turretParent.transform);
 				Weaponry.Turret turrettComp = turret.GetComponent<Weaponry.Turret>();
 				if(turrettComp != null){
 					// The array is replaced only when the loaded prefab has a Turret. Slot 0 is
 					// always the new turret; slot 1 holds the extra turret when there is one.
-					turrets = new Weaponry.Turret[1 + (inTurret != null ? 1 : 0)];
+					turrets = new Weaponry.Turret[1 + (extraTurret != null ? 1 : 0)];
 					turrets[0] = turrettComp;
 
-					if(inTurret != null){
-						turrets[1] = inTurret;
+					if(extraTurret != null){
+						turrets[1] = extraTurret;
 					}
 				}
 			}else{

@@ -38,18 +38,18 @@ namespace Game.Logic {
       }
 
       if(choice != null) {
-        LeveledTurret turret1 = Instantiate(choice);
-        PlayerEntity.addSideTurret(turret1);
+        LeveledTurret skillTurret = Instantiate(choice);
+        PlayerEntity.addSideTurret(skillTurret);
         // The turret is added to the player before its level is set.
-        turret1.setLevel(amount);
+        skillTurret.setLevel(amount);
       }
 
       if(amount >= 3) { // over skill condition
         SkillCutIn.Show();
 
-        LeveledTurret turret2 = Instantiate(overskillShield);
-        PlayerEntity.addSideTurret(turret2);
-        turret2.setLevel(amount);
+        LeveledTurret shieldTurret = Instantiate(overskillShield);
+        PlayerEntity.addSideTurret(shieldTurret);
+        shieldTurret.setLevel(amount);
       }
     }
   }

@@ -206,11 +206,11 @@ namespace Game.Objects
 		protected void setActiveTurret(int _index)
 		{
 
-			int activeTurretCount = turrets.Length;
-			if (_index >= 0 && activeTurretCount > 0)
+			int turretCount = turrets.Length;
+			if (_index >= 0 && turretCount > 0)
 			{
 				// Modulo makes the list cyclic; e.g. with 3 turrets, index 3 becomes 0.
-				_currentActiveTurretIndex = _index % activeTurretCount;
+				_currentActiveTurretIndex = _index % turretCount;
 				turrets[_currentActiveTurretIndex].resetPatternDuration();
 				turrets[_currentActiveTurretIndex].onTurretEnabled();
 			}

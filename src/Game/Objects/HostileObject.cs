@@ -446,7 +446,7 @@ namespace Game.Objects
         {
             if (_health > 0)
             {
-                HostileObjectTemperedProperty temperedPrperty = getModifiedProperty(_damageMultiplier);
+                HostileObjectTemperedProperty temperedProperty = getModifiedProperty(_damageMultiplier);
 
                 if (_targetBody != null)
                 {
@@ -458,7 +458,7 @@ namespace Game.Objects
 
                 // Same formula as Entity but statuses can alter the resistances through
                 // getModifiedProperty.
-                float modifiedDamage = _damage * (1 - temperedPrperty.damageRatioResist) - temperedPrperty.damageFixedResist;
+                float modifiedDamage = _damage * (1 - temperedProperty.damageRatioResist) - temperedProperty.damageFixedResist;
 
                 //damage cannot be under 0
                 if (modifiedDamage <= 0)
@@ -470,7 +470,7 @@ namespace Game.Objects
                     modifiedDamage = 1;
                 }
 
-                modifiedDamage *= temperedPrperty.damageMultiplier;
+                modifiedDamage *= temperedProperty.damageMultiplier;
 
                 //only show integer HP
                 modifiedDamage = Mathf.Floor(modifiedDamage);
@@ -505,8 +505,8 @@ namespace Game.Objects
         {
             HostileObjectTemperedProperty temperedProperty = new HostileObjectTemperedProperty(this, _damageMultiplier);
 
-            int l = _statusEffects.Count;
-            for (int i = 0; i < l; i++)
+            int count = _statusEffects.Count;
+            for (int i = 0; i < count; i++)
             {
                 // Effects adjust in insertion order, so later effects see earlier changes.
                 _statusEffects[i].temperProperty(this, temperedProperty);

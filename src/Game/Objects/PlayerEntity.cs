@@ -215,15 +215,15 @@ namespace Game.Objects
 		{
 
 
-			bool ret = base.getDamaged(_b, _damage, _isPhysical);
+			bool isKilled = base.getDamaged(_b, _damage, _isPhysical);
 
-            if (!ret && _damage > 0)
+            if (!isKilled && _damage > 0)
             {
                 // Overrides the inspector value with a fixed window after every non-lethal hit.
                 invulnerabilityDuration = 0.2f;
             }
 
-			return ret;
+			return isKilled;
 		}
 		#endregion
 		#region visual effect behaviours

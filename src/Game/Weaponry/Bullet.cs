@@ -191,14 +191,14 @@ namespace Game.Weaponry {
 		protected virtual bool onCollide(Collider2D _againstCollider, Rigidbody2D _againstRigidBody, Vector3 _collidePosition){
 			if(_againstCollider != null){
 				if(nextHitDelay > 0){ //to prevent multi-collision from multi-colliders
-					int i = _againstCollider.GetInstanceID();
+					int colliderId = _againstCollider.GetInstanceID();
 					// Keyed by collider ID, so each collider has its own cooldown; a hit inside
 					// the window is dropped.
-					if(_nextHitDelayMap.ContainsKey(i) && _nextHitDelayMap[i] > Time.fixedTime){
+					if(_nextHitDelayMap.ContainsKey(colliderId) && _nextHitDelayMap[colliderId] > Time.fixedTime){
 						return false;
 					}
 					// Example: fixedTime 5.0 and delay 0.2 block that collider until 5.2.
-					_nextHitDelayMap[i] = Time.fixedTime + nextHitDelay;
+					_nextHitDelayMap[colliderId] = Time.fixedTime + nextHitDelay;
 				}
 					
 				float dmg = damage;

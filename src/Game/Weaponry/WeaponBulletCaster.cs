@@ -58,8 +58,8 @@ namespace Game.Weaponry {
 			}
 		}
 
-		protected void rotateBullet (Bullet _o, float _angleInDegree) {
-			_o.transform.Rotate(new Vector3 (0f, 0f, _angleInDegree));
+		protected void rotateBullet (Bullet _bullet, float _angleInDegree) {
+			_bullet.transform.Rotate(new Vector3 (0f, 0f, _angleInDegree));
 		}
 
         protected virtual void playFireFX(Vector3 _position) {

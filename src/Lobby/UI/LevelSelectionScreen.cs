@@ -20,21 +20,21 @@ namespace Lobby.UI
 
 		private void Start()
 		{
-			Data.StageInfo lastClearedStage = null;
+			Data.StageInfo lastUnlockedStage = null;
 			foreach (Data.StageInfo stage in Data.InternalDataStore.GetStages())
 			{
 				// Walks stages in order and stops at the first whose opening level is locked, so
 				// the result is the furthest unlocked stage.
 				if (Data.InternalDataStore.CanPlayLevel(stage.id, stage.levels.First.Value.id))
 				{
-					lastClearedStage = stage;
+					lastUnlockedStage = stage;
 				}
 				else
 				{
 					break;
 				}
 			}
-			if (lastClearedStage == null)
+			if (lastUnlockedStage == null)
 			{
 				// No stage is unlocked, so the first stage is shown; this needs at least one
 				// stage.
@@ -42,7 +42,7 @@ namespace Lobby.UI
 			}
 			else
 			{
-				ShowStage(lastClearedStage);
+				ShowStage(lastUnlockedStage);
 			}
 		}
 

@@ -58,7 +58,7 @@ namespace Game.Logic.FX {
 			GameControl.pauseGame();
 			// The hide coroutine waits in realtime, so it still ends after 1 s while the game is
 			// frozen.
-			StartCoroutine( this.testHide() );
+			StartCoroutine( this.hideAfterDelay() );
 			Time.timeScale = 0f;
 
 			Sound.SoundManager.PlaySFX("sfx_skill_cutin", 1);
@@ -74,7 +74,7 @@ namespace Game.Logic.FX {
 			GameControl.unpauseGame();
 		}
 
-		private IEnumerator testHide() {
+		private IEnumerator hideAfterDelay() {
 			yield return new WaitForSecondsRealtime( 1.0f );
 			this._Hide();
 		}

@@ -44,7 +44,7 @@ namespace Game.Logic.Levels {
 			double nextWaveThreshold = 0.1;
 			double increment = 0.25;
 			float waveDelay = 2f;
-			double rand = nextWaveThreshold;
+			double pauseChance = nextWaveThreshold;
 			// Patterns are placed back to back from 2 s until the running delay passes
 			// levelDuration.
 			while ( delay < levelDuration ) {
@@ -57,11 +57,11 @@ namespace Game.Logic.Levels {
 				// Pause chance starts at 0.1 and grows by 0.25 per miss (0.1, 0.35, 0.6, 0.85,
 				// 1.1), so a 2 s pause is certain within five patterns. It resets after each
 				// pause.
-				if ( this.rng.NextDouble() < rand ) {
-					rand = nextWaveThreshold;
+				if ( this.rng.NextDouble() < pauseChance ) {
+					pauseChance = nextWaveThreshold;
 					delay += waveDelay;
 				} else {
-					rand += increment;
+					pauseChance += increment;
 				}
 			}
 		}

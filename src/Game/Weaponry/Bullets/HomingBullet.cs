@@ -65,16 +65,16 @@ namespace Game.Weaponry.Bullets {
         /// distances the earlier entry wins.
         /// </summary>
         protected GameObject findNearestEnemy (Entity[] _enemies, float _floorCap = -100f) {
-            float cmp = float.MaxValue;
+            float nearestDistance = float.MaxValue;
 			GameObject foundEnemy = null;
 			Vector2 thisPos = transform.position;
 			foreach (Entity e in _enemies) {
 				// remove those too low first
 				if (e.transform.position.y >= _floorCap) {
 					float dist = ((Vector2)e.transform.position - thisPos).magnitude;
-					if (dist < cmp) {
+					if (dist < nearestDistance) {
 						foundEnemy = e.gameObject;
-						cmp = dist;
+						nearestDistance = dist;
 					}
 				}
 			}
@@ -86,13 +86,13 @@ namespace Game.Weaponry.Bullets {
         /// if none qualifies.
         /// </summary>
         public GameObject findLowestEnemy(Entity[] _enemies, float _floorCap = -100f) {
-            float cmp = float.MaxValue;
+            float lowestY = float.MaxValue;
 			GameObject foundEnemy = null;
 			foreach (Entity e in _enemies) {
-				if (e.transform.position.y < cmp) {
+				if (e.transform.position.y < lowestY) {
                     if (e.transform.position.y >= _floorCap) { 
 				        foundEnemy = e.gameObject;
-				        cmp = e.transform.position.y;
+				        lowestY = e.transform.position.y;
                     }
 				}
 			}

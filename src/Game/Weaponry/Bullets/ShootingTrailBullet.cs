@@ -52,9 +52,9 @@ namespace Game.Weaponry.Bullets {
 
 					float actualTrailSpeed = trailSpeed + Random.Range(-trailSpeedJittering, trailSpeedJittering);
 					// An angle of 0 gives (0, speed) and an angle of 90 gives (-speed, 0).
-					Vector2 trailDirection = new Vector2 (-actualTrailSpeed * s, actualTrailSpeed * c);
+					Vector2 trailVelocity = new Vector2 (-actualTrailSpeed * s, actualTrailSpeed * c);
 
-					b.setBulletVelocity(trailDirection);
+					b.setBulletVelocity(trailVelocity);
 
 					if (trailLifeTime >= 0) {
 						b.setBulletLifetime(trailLifeTime);
@@ -68,7 +68,7 @@ namespace Game.Weaponry.Bullets {
 
                     // orientation of the bullet
                     if (turnTrailByAngle) {
-					    b.transform.Rotate(new Vector3(0f, 0f, Mathf.Atan2 (trailDirection.y, trailDirection.x) * Mathf.Rad2Deg + 90));
+					    b.transform.Rotate(new Vector3(0f, 0f, Mathf.Atan2 (trailVelocity.y, trailVelocity.x) * Mathf.Rad2Deg + 90));
                     }
 				}
 			}

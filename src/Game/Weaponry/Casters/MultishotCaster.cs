@@ -9,9 +9,9 @@ namespace Game.Weaponry.Casters {
         public override void fire (Vector2 _normalizedAim) {
             // Fans the shots evenly around the aim. With ways = 3 and angularInterval = 20 the
             // shots go at -20°, 0° and 20°.
-            float o = - angularInterval * (ways - 1) / 2;
+            float firstOffset = - angularInterval * (ways - 1) / 2;
             for (int w = 0; w < ways; ++w) {
-                Vector2 dir = _normalizedAim.rotate((o + w * angularInterval) * Mathf.Deg2Rad);
+                Vector2 dir = _normalizedAim.rotate((firstOffset + w * angularInterval) * Mathf.Deg2Rad);
                 fireSingleBullet (bulletToFire, dir * bulletSpeed);
                 playFireGFX(weapon.transform.position);
             }
