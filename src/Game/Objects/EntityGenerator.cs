@@ -1,4 +1,5 @@
 using UnityEngine;
+using Util;
 
 namespace Game.Objects
 {
@@ -29,7 +30,7 @@ namespace Game.Objects
 
 		private void spawnEntity()
 		{
-			LayerManager.Inst.instantiateEntity(entityPrefab, isHostileEntity ? LayerManager.LAYER_ENEMY : LayerManager.LAYER_PLAYER, Util.ClassExtensions.randomPoint(spawnRegion));
+			LayerManager.Inst.instantiateEntity(entityPrefab, isHostileEntity ? LayerManager.LAYER_ENEMY : LayerManager.LAYER_PLAYER, spawnRegion.randomPoint());
 		}
 	}
 }

@@ -282,7 +282,7 @@ namespace Game.Objects
         {
             // Health grows linearly per wave difference and rounds up; e.g. 30 health, ratio 0.1,
             // difference 3 gives ceil(39) = 39.
-            float nextHealth = Mathf.CeilToInt(maxHealth * (1f + (_waveDifference) * healthIncrementRatio));
+            float nextHealth = Mathf.CeilToInt(maxHealth * (1f + _waveDifference * healthIncrementRatio));
             setMaxHealth(nextHealth);
         }
 
@@ -716,13 +716,13 @@ namespace Game.Objects
         /// <returns></returns>
         public HostileObjectStatusEffect lookForStatusEffect(Type _t)
         {
-            int count = this._statusEffects.Count;
+            int count = _statusEffects.Count;
             for (int i = 0; i < count; ++i)
             {
                 // Exact type match; subclasses of _t are not found.
-                if (this._statusEffects[i].GetType() == _t)
+                if (_statusEffects[i].GetType() == _t)
                 {
-                    return this._statusEffects[i];
+                    return _statusEffects[i];
                 }
 
             }

@@ -28,10 +28,6 @@ namespace Game.Objects
 		public float closeVelocity = 40f;
 
 
-		public ShutterObject()
-		{
-		}
-
 		/// <summary>
 		/// Called to move to open position
 		/// </summary>

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Util;
 
 namespace Game.Objects
 {
@@ -26,7 +27,7 @@ namespace Game.Objects
 		private void spawnEntity(int index)
 		{
 			EntitySpawnData spawnData = spawnDatas[index];
-			var spawnPosition = Util.ClassExtensions.randomPoint(spawnData.spawnRegion);
+			var spawnPosition = spawnData.spawnRegion.randomPoint();
 			var enemy = LayerManager.Inst.instantiateEntity(spawnData.entityPrefab, isHostileEntity ? LayerManager.LAYER_ENEMY : LayerManager.LAYER_PLAYER, spawnPosition);
 
 			//set initial velocity

@@ -13,7 +13,7 @@ namespace Game.Logic.Objects {
 		protected override void Start() {
 			foreach( Game.Weaponry.Turret turret in this.turrets ) {
 				if ( turret is Game.Logic.Weapons.LeveledTurret ) {
-					( ( turret as Game.Logic.Weapons.LeveledTurret ) ).setLevel( GameControl.getCurrentRank() );
+					( turret as Game.Logic.Weapons.LeveledTurret ).setLevel( GameControl.getCurrentRank() );
 				}
 			}
 			// Runs before base.Start so the base class sees the scaled maxHealth. For example,

@@ -34,14 +34,14 @@ namespace Game.Logic.Weapons {
 			}
 			if ( this.triggerPart is BurstFireTrigger ) {
 				if ( burstDelayDiminishingFactor > 0 ) {
-					( ( this.triggerPart ) as BurstFireTrigger ).delayBetweenBurst *= burstDelayDiminishingFactor / ( burstDelayDiminishingFactor + level );
+					( this.triggerPart as BurstFireTrigger ).delayBetweenBurst *= burstDelayDiminishingFactor / ( burstDelayDiminishingFactor + level );
 				}
 				if ( burstSizeIncrementFactor > 0 ) {
-					( ( this.triggerPart ) as BurstFireTrigger ).burstSize += (int) ( level / burstSizeIncrementFactor );
+					( this.triggerPart as BurstFireTrigger ).burstSize += (int) ( level / burstSizeIncrementFactor );
 				}
 			}
 			if ( this.casterPart is MultishotCaster && multishotIncrementFactor > 0 ) {
-				( ( this.casterPart ) as MultishotCaster ).ways += (int) ( level / multishotIncrementFactor );
+				( this.casterPart as MultishotCaster ).ways += (int) ( level / multishotIncrementFactor );
 			}
 			// Speed increases linearly based on level
 			if ( this.casterPart.bulletSpeed >= 0 && bulletSpeedIncrementFactor != 0 ) {
@@ -50,7 +50,7 @@ namespace Game.Logic.Weapons {
 				this.casterPart.bulletSpeed *= ( 1 + level / bulletSpeedIncrementFactor );
 			}
 			if ( this.triggerPart is ChancedBurstFireTrigger ) {
-				( ( this.triggerPart ) as ChancedBurstFireTrigger ).chanceToFire += ( chanceToFireIncrementFactor * level );
+				( this.triggerPart as ChancedBurstFireTrigger ).chanceToFire += ( chanceToFireIncrementFactor * level );
 			}
 		}
 	}

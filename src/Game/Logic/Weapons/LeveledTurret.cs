@@ -9,7 +9,7 @@ namespace Game.Logic.Weapons {
 		public virtual void setLevel( int level ) {
 			foreach ( Weapon weapon in _weapons ) {
 				if ( weapon is LeveledWeapon ) {
-					( ( weapon ) as LeveledWeapon ).setLevel( level );
+					( weapon as LeveledWeapon ).setLevel( level );
 				}
 			}
 		}

@@ -44,7 +44,7 @@ namespace Game.Weaponry.Bullets{
 			if(explosion != null){
 				var e = addBulletObject(explosion); //Bullet instance in the scene
 				e.transform.position = transform.position;
-				var eb = e.GetComponent<Weaponry.Bullet>(); //Bullet script
+				var eb = e.GetComponent<Bullet>(); //Bullet script
 				if(eb != null){
 					// Scales the spawned explosion's own damage. Example: 40 at 1.5 gives 60.
 					eb.damage *= explosionDamageMultiplier;

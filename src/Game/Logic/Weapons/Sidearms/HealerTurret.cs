@@ -14,7 +14,7 @@ namespace Game.Logic.Weapons.Sidearms {
 		public override void setLevel( int level ) {
 			base.setLevel( level );
 			if ( level < 3 ) {
-				SentryWeapon[] sideGuns = base.GetComponentsInChildren<SentryWeapon>();
+				SentryWeapon[] sideGuns = GetComponentsInChildren<SentryWeapon>();
 				foreach ( SentryWeapon sideGun in sideGuns ) {
 					// A 9999 s startup delay keeps the side guns silent below level 3.
 					sideGun.triggerPart.startupDelay = 9999f;

@@ -22,8 +22,8 @@ namespace Game.Logic.Weapons.Sidearms {
 			base.setLevel( level );
 			if ( level < 3 ) {
 				// Level 2 gives 1.8 s; level 3 and up give level + 2.1 s, so level 3 gives 5.1 s.
-				patternDuration = ( ( level ) * 0.6f ) + 0.6f;
-				Weapon[] sideGuns = base.GetComponentsInChildren<Weapon>();
+				patternDuration = ( level * 0.6f ) + 0.6f;
+				Weapon[] sideGuns = GetComponentsInChildren<Weapon>();
 				foreach ( Weapon sideGun in sideGuns ) {
 					sideGun.triggerPart.startupDelay = 9999f;
 				}

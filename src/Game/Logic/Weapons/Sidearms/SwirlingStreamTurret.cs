@@ -5,7 +5,7 @@ namespace Game.Logic.Weapons.Sidearms {
 		public override void setLevel( int level ) {
 			base.setLevel( level );
 			// Level 1 gives 2 s.
-			patternDuration = 1f + ( level );
+			patternDuration = 1f + level;
 		}
 	}
 }
