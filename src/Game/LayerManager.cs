@@ -70,7 +70,7 @@ namespace Game {
         }
 
         /// <summary>
-        /// Includes inactive-free children only, per GetComponentsInChildren's default.
+        /// Returns active children only, as GetComponentsInChildren does by default.
         /// </summary>
         public Entity[] getEnemyEntities() {
             return enemyEntityLayer.GetComponentsInChildren<Entity>();
