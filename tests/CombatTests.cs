@@ -94,7 +94,7 @@ namespace Tests
 		static Transform Child(Transform parent) { var g = new GameObject("Child"); g.transform.SetParent(parent, false); return g.transform; }
 		static Entity Foe(float x, float y, float hp) { return Make<Entity>(P(x, y), Enemies, e => { e.maxHealth = hp; e.invulnerabilityDuration = 0; e.onDeathProcs = None; }, true); }
 		static Bullet Shoot(Bullet prefab, Vector3 at) { return LayerManager.Inst.instantiateBullet(prefab, prefab.isPlayerEntity ? 2 : 3, at); }
-		static LeveledEnemy Spawn(Vector3 at) { return LayerManager.Inst.instantiateEntity(Scenes.Enemy.gameObject, 1, at).GetComponent<LeveledEnemy>(); }
+		static LeveledEnemy Spawn(Vector3 at) { return LayerManager.Inst.instantiateEntity(Scenes.Enemy.gameObject, LayerManager.LAYER_ENEMY, at).GetComponent<LeveledEnemy>(); }
 
 		static List<Bullet> Arm<C, T>(Entity holder, Action<C> setC, Action<Weapon> use, Action<T> setT = null) where C : WeaponBulletCaster where T : WeaponTrigger
 		{

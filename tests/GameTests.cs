@@ -350,7 +350,7 @@ namespace Tests
 			Scenes.SkillCtl.ProcessSkill(Block.BlockType.NORMAL_2, 2, Vector3.zero);
 			Engine.Run(0.3f);   // past the ship's short invulnerability
 			float health = p.currentHealth;
-			Bullet shot = LayerManager.Inst.instantiateBullet(Scenes.EnemyShot, 3, p.transform.position + new Vector3(0, 1.6f, 0));
+			Bullet shot = LayerManager.Inst.instantiateBullet(Scenes.EnemyShot, LayerManager.LAYER_ENEMY_BULLET, p.transform.position + new Vector3(0, 1.6f, 0));
 			shot.setBulletVelocity(new Vector2(0, -10));
 			Engine.Run(0.2f);
 			Assert.True(shot == null, "the shield stopped the shot");
